@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using Microsoft.VisualStudio.Shell.Interop;
-using Microsoft.VisualStudio.VSIP;
 using System.Runtime.InteropServices;
 
 using Microsoft.VisualStudio.OLE.Interop;

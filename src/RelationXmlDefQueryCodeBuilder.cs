@@ -1,10 +1,6 @@
 using System;
 using System.Collections;
 using System.Text;
-using Grove;
-using Grove.CodeGenerator;
-using Grove.CodeGenerator.Engine;
-using Grove.CodeGenerator.Generator;
 
 namespace Vsip.GroveKit
 {

@@ -3,10 +3,6 @@ using System.Data.SqlClient;
 using System.Data;
 using System.Collections;
 using System.Text;
-using Grove;
-using Grove.CodeGenerator;
-using Grove.CodeGenerator.Engine;
-using Grove.CodeGenerator.Generator;
 
 namespace Vsip.GroveKit
 {

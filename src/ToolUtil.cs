@@ -55,7 +55,7 @@ namespace Vsip.GroveKit
 			
 			FileInfo fi = new FileInfo(helpFile);
 			if(fi.Exists)
-				Process.Start(helpFile);
+				System.Diagnostics.Process.Start(helpFile);
 			else
 				MessageBox.Show("Could not found the help file");
 		}
