@@ -297,6 +297,51 @@ namespace Vsip.GroveKit
 		}
 
 		/// <summary>
+		/// Tables are hit-tested before relations. A left press on a table's header starts a move
+		/// (dragMode); a press on its field rows only marks it as dragged, so that Form_MouseUp can
+		/// relate it to the table it is dropped on while it stays in place.
+		/// </summary>
+		private void Form_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
+		{
+			Point	pt = new Point(e.X, e.Y);
+			SetDraggedObjectNotSelected();
+			TableDef	td = ts.CheckTableDefOnPosition(pt);
+			RelationDef	rd = null;
+			if (td != null)
+				td.IsSelecting = true;
+			else
+			{
+				rd = ts.CheckRelationDefOnPosition(pt);
+				if (rd != null)
+					rd.IsSelecting = true;
+			}
+			selectedObject = td != null ? (object)td : rd;
+			draggedObject = td;
+			dragMode = false;
+			this.Refresh();
+
+			if (e.Button == System.Windows.Forms.MouseButtons.Right)
+				OnContextMenu(pt, selectedObject);
+			else if (e.Button == System.Windows.Forms.MouseButtons.Left && td != null)
+			{
+				dragMode = e.Y < td.Position.Y + td.headSize.Height;
+				dragStartPosition = pt;
+			}
+		}
+
+		private void Form_MouseMove(object sender, System.Windows.Forms.MouseEventArgs e)
+		{
+			if (dragMode && draggedObject != null)
+			{
+				TableDef	td = (TableDef)draggedObject;
+				td.Position.X += e.X - dragStartPosition.X;
+				td.Position.Y += e.Y - dragStartPosition.Y;
+				dragStartPosition = new Point(e.X, e.Y);
+				this.Refresh();
+			}
+		}
+
+		/// <summary>
 		/// Dropping a table onto a different table creates a relation named "dragged:dropped" and
 		/// opens its detail dialog. If a relation already exists between them in either direction,
 		/// its property dialog opens instead.

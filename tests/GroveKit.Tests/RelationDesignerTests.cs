@@ -1,0 +1,152 @@
+using System;
+using System.Drawing;
+using System.Reflection;
+using System.Windows.Forms;
+using Vsip.GroveKit;
+using Vsip.GroveKit.SQLView;
+using Vsip.GroveKit.UMLView;
+using Xunit;
+
+namespace GroveKit.Tests
+{
+	// "Build Relationship Query" (issue 5): the diagram inside EntityRelationQueryBuilder, driven with
+	// its own mouse handlers and dialogs, against the sample database.
+	public class RelationDesignerTests
+	{
+		static readonly string NL = Environment.NewLine;
+
+		static RelationBuilderHelpForm Open(out EntityRelationQueryBuilder w)
+		{
+			w = new EntityRelationQueryBuilder(null);
+			w.Show();
+			return (RelationBuilderHelpForm)w.Controls.Find("RelationBuilderHelpForm", true)[0];
+		}
+
+		static Control Find(Form f, string name) => f.Controls.Find(name, true)[0];
+
+		static void Mouse(Control c, string what, int x, int y) =>
+			typeof(Control).GetMethod("OnMouse" + what, BindingFlags.NonPublic | BindingFlags.Instance)
+				.Invoke(c, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, y, 0) });
+
+		static void Drag(Control c, int x1, int y1, int x2, int y2)
+		{
+			Mouse(c, "Down", x1, y1);
+			Mouse(c, "Move", x2, y2);
+			Mouse(c, "Up", x2, y2);
+		}
+
+		// Drags from a table's field rows onto another table and answers the detail dialog that opens
+		// with CustomerId = CustomerId.
+		static void Relate(Control d, int x1, int y1, int x2, int y2)
+		{
+			var t = new Timer { Interval = 50 };
+			t.Tick += (s, e) =>
+			{
+				foreach (Form f in Application.OpenForms)
+					if (f is RelationDetailHelpForm)
+					{
+						t.Stop();
+						((ComboBox)Find(f, "leftField")).SelectedItem = "CustomerId";
+						((ComboBox)Find(f, "rightField")).SelectedItem = "CustomerId";
+						((Button)Find(f, "okButton")).PerformClick();
+						return;
+					}
+			};
+			t.Start();
+			Drag(d, x1, y1, x2, y2);
+		}
+
+		// Customers at (0,0), Orders at (10,10) moved by its header to (210,10), then related to Customers.
+		static RelationBuilderHelpForm Related(out EntityRelationQueryBuilder w)
+		{
+			var d = Open(out w);
+			d.AddTableDef("Customers");
+			d.AddTableDef("Orders");
+			Drag(d, 15, 15, 215, 15);
+			Relate(d, 215, 40, 5, 40);
+			return d;
+		}
+
+		[Fact]
+		public void SqlTextFollowsTablesRelationFieldsAndJoinType()
+		{
+			var d = Related(out var w);
+			var orders = (TableDef)d.TableDefs[1];
+			Assert.Equal("Orders", orders.Alias);
+			Assert.Equal(new Point(210, 10), orders.Position);
+
+			var tp = new TablePropertyForm(orders, d);
+			tp.Show();
+			var fields = (CheckedListBox)Find(tp, "fieldList");
+			fields.SetItemChecked(fields.Items.IndexOf("OrderId"), true);
+			fields.SetItemChecked(fields.Items.IndexOf("Amount"), true);
+			((Button)Find(tp, "okButton")).PerformClick();
+
+			var rp = new RelationPropertyHelpForm((RelationDef)d.RelationDefs[0], d);
+			rp.Show();
+			((ComboBox)Find(rp, "joinType")).SelectedItem = "RIGHT OUTER JOIN";
+			((Button)Find(rp, "closeButton")).PerformClick();
+
+			Assert.Equal("SELECT [Orders].[OrderId],[Orders].[Amount] " + NL + "FROM [Orders] " + NL +
+				"RIGHT OUTER JOIN [Customers] ON [Orders].[CustomerId] = [Customers].[CustomerId]", Find(w, "sqlText").Text);
+
+			((Button)Find(w, "runButton")).PerformClick();
+			var rows = (System.Data.DataTable)((DataGrid)Find(w, "resultGrid")).DataSource;
+			Assert.Equal(4, rows.Rows.Count);
+		}
+
+		[Fact]
+		public void TableAddedTwiceGetsNumberedAlias()
+		{
+			var d = Open(out var w);
+			d.AddTableDef("Orders");
+			d.AddTableDef("Orders");
+			Assert.Equal("Orders_1", ((TableDef)d.TableDefs[0]).Alias);
+			Assert.Equal("SELECT * " + NL + "FROM [Orders] [Orders_1] " + NL + "CROSS JOIN [Orders]", Find(w, "sqlText").Text);
+		}
+
+		[Fact]
+		public void DeletingTableDropsAllItsRelations()
+		{
+			var d = Related(out var w);
+			d.AddTableDef("Customers");
+			Drag(d, 15, 15, 15, 215);
+			Relate(d, 215, 40, 15, 240);
+			Assert.Equal(2, d.RelationDefs.Count);
+
+			Drag(d, 215, 15, 215, 15);
+			typeof(RelationBuilderHelpForm).GetMethod("OnDelete", BindingFlags.NonPublic | BindingFlags.Instance)
+				.Invoke(d, new object[] { null, EventArgs.Empty });
+			Assert.Empty(d.RelationDefs);
+			Assert.Equal("SELECT * " + NL + "FROM [Customers] [Customers_1] " + NL + "CROSS JOIN [Customers]", Find(w, "sqlText").Text);
+		}
+
+		[Fact]
+		public void RelationEntityClassAndXmlComeFromDiagram()
+		{
+			var d = Related(out var w);
+			((TableDef)d.TableDefs[1]).SeletAllFields();
+
+			string cs = new RelationEntityQueryCodeBuilder("OrderQuery", "Sample", d.RelationDefs, d.TableDefs).Generate();
+			Assert.Contains("[RelationTable(\"OrdersRelationQuery\",BeginWithTable=\"Orders\")]", cs);
+			Assert.Contains("[RelationReflect(\"Orders\",\"Customers\")]" + NL + "\t\t[RelationField(\"CustomerId\",\"CustomerId\")]", cs);
+			Assert.Contains("[DataField(\"OrderDate\",TableName=\"Orders\")]" + NL + "\t\tpublic DateTime OrderDate", cs);
+
+			string xml = new RelationXmlDefQueryCodeBuilder("OrderQuery", "Sample", d.RelationDefs, d.TableDefs).Generate();
+			Assert.Contains("<TableName>OrderQuery</TableName>", xml);
+			Assert.Contains("<RelationReflect Table=\"Orders\" SourceTable=\"Customers\">" + NL +
+				"\t\t<Relation Field=\"CustomerId\" SourceField=\"CustomerId\" Compare=\"=\" />", xml);
+			Assert.Contains("<DataField TableName=\"Orders\" Name=\"Weight\" MapName=\"Weight\" />", xml);
+		}
+
+		[Fact]
+		public void UmlShowDrawsActor()
+		{
+			var bmp = new Bitmap(40, 60);
+			var uml = new UMLShow();
+			uml.Actors.Add(new Actor { Position = new Point(10, 10) });
+			uml.Draw(Graphics.FromImage(bmp), Point.Empty);
+			Assert.Equal(Color.Black.ToArgb(), bmp.GetPixel(16, 28).ToArgb());
+		}
+	}
+}
