@@ -296,6 +296,8 @@ namespace Vsip.GroveKit
                     location = richTextBox1.Find(keyword, location, RichTextBoxFinds.WholeWord);
                     if (location < 0)
                         break;                
+                    // Mono's Find does not select the match it returns.
+                    richTextBox1.Select(location, keyword.Length);
 
                     richTextBox1.SelectionColor = Color.Blue;
                     // Start the next search after this match, or Find would return the same

@@ -11,11 +11,14 @@ namespace GroveKit.Tests
 {
 	// "Build Relationship Query" (issue 5): the diagram inside EntityRelationQueryBuilder, driven with
 	// its own mouse handlers and dialogs, against the sample database.
-	public class RelationDesignerTests
+	public class RelationDesignerTests : IDisposable
 	{
 		static readonly string NL = Environment.NewLine;
+		EntityRelationQueryBuilder w;
 
-		static RelationBuilderHelpForm Open(out EntityRelationQueryBuilder w)
+		public void Dispose() => w?.Dispose();
+
+		RelationBuilderHelpForm Open()
 		{
 			w = new EntityRelationQueryBuilder(null);
 			w.Show();
@@ -57,9 +60,9 @@ namespace GroveKit.Tests
 		}
 
 		// Customers at (0,0), Orders at (10,10) moved by its header to (210,10), then related to Customers.
-		static RelationBuilderHelpForm Related(out EntityRelationQueryBuilder w)
+		RelationBuilderHelpForm Related()
 		{
-			var d = Open(out w);
+			var d = Open();
 			d.AddTableDef("Customers");
 			d.AddTableDef("Orders");
 			Drag(d, 15, 15, 215, 15);
@@ -70,7 +73,7 @@ namespace GroveKit.Tests
 		[Fact]
 		public void SqlTextFollowsTablesRelationFieldsAndJoinType()
 		{
-			var d = Related(out var w);
+			var d = Related();
 			var orders = (TableDef)d.TableDefs[1];
 			Assert.Equal("Orders", orders.Alias);
 			Assert.Equal(new Point(210, 10), orders.Position);
@@ -98,7 +101,7 @@ namespace GroveKit.Tests
 		[Fact]
 		public void TableAddedTwiceGetsNumberedAlias()
 		{
-			var d = Open(out var w);
+			var d = Open();
 			d.AddTableDef("Orders");
 			d.AddTableDef("Orders");
 			Assert.Equal("Orders_1", ((TableDef)d.TableDefs[0]).Alias);
@@ -108,7 +111,7 @@ namespace GroveKit.Tests
 		[Fact]
 		public void DeletingTableDropsAllItsRelations()
 		{
-			var d = Related(out var w);
+			var d = Related();
 			d.AddTableDef("Customers");
 			Drag(d, 15, 15, 15, 215);
 			Relate(d, 215, 40, 15, 240);
@@ -124,7 +127,7 @@ namespace GroveKit.Tests
 		[Fact]
 		public void RelationEntityClassAndXmlComeFromDiagram()
 		{
-			var d = Related(out var w);
+			var d = Related();
 			((TableDef)d.TableDefs[1]).SeletAllFields();
 
 			string cs = new RelationEntityQueryCodeBuilder("OrderQuery", "Sample", d.RelationDefs, d.TableDefs).Generate();
