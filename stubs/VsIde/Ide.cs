@@ -60,6 +60,8 @@ namespace VsIde
 				Console.Error.WriteLine("usage: VsIde.exe <project-or-folder> <type>");
 				return 1;
 			}
+			// As the IDE does, a command that throws is reported and the IDE goes on.
+			Application.ThreadException+=delegate(object sender, System.Threading.ThreadExceptionEventArgs e) { MessageBox.Show(e.Exception.Message, "VsIde"); };
 			Application.Run(new Ide(new Dte(args[0], Type.GetType(args[1], true))));
 			return 0;
 		}
