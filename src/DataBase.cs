@@ -91,16 +91,13 @@ namespace Vsip.GroveKit
 		}
 		protected override IDataReader ExecDataReader(string commandText)
 		{
-			using (SqlConnection conn = new SqlConnection(_connectionString)) 
+			SqlConnection conn = new SqlConnection(_connectionString);
+			using ( SqlCommand cmd = new SqlCommand(commandText, conn)) 
 			{
-				using ( SqlCommand cmd = new SqlCommand(commandText, conn)) 
-				{
-					// The connection is never opened before ExecuteReader here, and the using
-					// blocks dispose the connection and command when the method returns, before
-					// the caller reads.
-					SqlDataReader dr = cmd.ExecuteReader(); 
-					return dr;
-				}
+				// The connection stays open for the caller; closing the reader closes it.
+				conn.Open();
+				SqlDataReader dr = cmd.ExecuteReader(CommandBehavior.CloseConnection); 
+				return dr;
 			}
 		}
 
@@ -232,13 +229,12 @@ namespace Vsip.GroveKit
 		}
 		protected override IDataReader ExecDataReader(string commandText)
 		{
-			using (OleDbConnection conn = new OleDbConnection(_connectionString)) 
+			OleDbConnection conn = new OleDbConnection(_connectionString);
+			using (OleDbCommand cmd = new OleDbCommand(commandText, conn)) 
 			{
-				using (OleDbCommand cmd = new OleDbCommand(commandText, conn)) 
-				{
-					OleDbDataReader dr = cmd.ExecuteReader(); 
-					return dr;
-				}
+				conn.Open();
+				OleDbDataReader dr = cmd.ExecuteReader(CommandBehavior.CloseConnection); 
+				return dr;
 			}
 		}
 
@@ -610,13 +606,12 @@ namespace Vsip.GroveKit
 		}
 		public SqlDataReader ExecDataReader(string commandText)
 		{
-			using (SqlConnection conn = new SqlConnection(_connectionString)) 
+			SqlConnection conn = new SqlConnection(_connectionString);
+			using ( SqlCommand cmd = new SqlCommand(commandText, conn)) 
 			{
-				using ( SqlCommand cmd = new SqlCommand(commandText, conn)) 
-				{
-					SqlDataReader dr = cmd.ExecuteReader(); 
-					return dr;
-				}
+				conn.Open();
+				SqlDataReader dr = cmd.ExecuteReader(CommandBehavior.CloseConnection); 
+				return dr;
 			}
 		}
 

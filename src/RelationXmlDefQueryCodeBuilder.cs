@@ -20,7 +20,7 @@ namespace Vsip.GroveKit
       this.nameSpace = nameSpace;
       this.RelationDefs = relationDefs;
       this.TableDefs = tableDefs;
-      codeType = BuilderCodeType.CS;
+      codeType = BuilderCodeType.XML;
     }
 	  public BuilderCodeType CodeType
 	  {
@@ -28,7 +28,7 @@ namespace Vsip.GroveKit
 	  }
 	  public string CurrentFileName
 	  {
-	    get{return this.className+".cs";}
+	    get{return this.className+".xml";}
 	  }
 	  public string Generate()
 	  {

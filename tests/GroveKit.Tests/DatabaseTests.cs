@@ -96,6 +96,16 @@ public class DatabaseTests
 	}
 
 	[Fact]
+	public void DbBaseReaderReadsTheCustomers()
+	{
+		var names = new System.Collections.Generic.List<string>();
+		using (SqlDataReader reader = DbBase.Instance(ToolUtil.Instance().GetDbConnString()).ExecDataReader("SELECT Name FROM Customers ORDER BY CustomerId"))
+			while (reader.Read())
+				names.Add(reader.GetString(0));
+		Assert.Equal(new[] { "Alice", "Bob", "Carol" }, names);
+	}
+
+	[Fact]
 	public void WrongConnectionStringThrows()
 	{
 		// The tool window answers this exception with "Please validate database connection string".

@@ -135,7 +135,9 @@ namespace GroveKit.Tests
 			Assert.Contains("[RelationReflect(\"Orders\",\"Customers\")]" + NL + "\t\t[RelationField(\"CustomerId\",\"CustomerId\")]", cs);
 			Assert.Contains("[DataField(\"OrderDate\",TableName=\"Orders\")]" + NL + "\t\tpublic DateTime OrderDate", cs);
 
-			string xml = new RelationXmlDefQueryCodeBuilder("OrderQuery", "Sample", d.RelationDefs, d.TableDefs).Generate();
+			var xmlBuilder = new RelationXmlDefQueryCodeBuilder("OrderQuery", "Sample", d.RelationDefs, d.TableDefs);
+			Assert.Equal("OrderQuery.xml", xmlBuilder.CurrentFileName);
+			string xml = xmlBuilder.Generate();
 			Assert.Contains("<TableName>OrderQuery</TableName>", xml);
 			Assert.Contains("<RelationReflect Table=\"Orders\" SourceTable=\"Customers\">" + NL +
 				"\t\t<Relation Field=\"CustomerId\" SourceField=\"CustomerId\" Compare=\"=\" />", xml);
