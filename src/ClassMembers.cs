@@ -340,13 +340,14 @@ namespace Vsip.GroveKit
 					// 取消此按钮
 					this.toolBar1.Buttons[0].Pushed = false;
 					this.classMemberView.Sorting = SortOrder.None;
+					break;
 				}
 				else
 				{
 					this.toolBar1.Buttons[0].Pushed = true;
 					this.classMemberView.Sorting = SortOrder.Ascending;
 				}
-				// A new comparer is set on each click so that the sort column matches the button
+				// A new comparer is set on each press so that the sort column matches the button
 				// pressed: 0 for Type, 1 for Name.
 				this.classMemberView.ListViewItemSorter = new ClassMembers.ListViewItemComparer(0);
 				this.classMemberView.Sort();
@@ -358,6 +359,7 @@ namespace Vsip.GroveKit
 					// 取消此按钮
 					this.toolBar1.Buttons[1].Pushed = false;
 					this.classMemberView.Sorting = SortOrder.None;
+					break;
 				}
 				else
 				{
@@ -420,7 +422,7 @@ namespace Vsip.GroveKit
       // control's handle as the pane window.
       NativeMethods.SetParent(this.Handle, hwndParent);
       hwnd = this.Handle;
-      this.Size = new System.Drawing.Size(cx - x, cy - y);
+      this.Size = new System.Drawing.Size(cx, cy);
     }
 
     void IVsWindowPane.ClosePane()

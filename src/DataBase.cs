@@ -423,11 +423,10 @@ namespace Vsip.GroveKit
 							_type="SByte";
 							break;
 						case 15: // Byte
-							// Byte and UInt16 columns yield an empty string, not a type name.
-							_type="";
+							_type="Byte";
 							break;
 						case 16: // UInt16
-							_type="";
+							_type="UInt16";
 							break;
 						case 17: // UInt32
 							_type="UInt32";

@@ -31,10 +31,11 @@ namespace Vsip.GroveKit
 			{
 				string productpath=ToolUtil.GetInstallPath();
 
-				// Registers the package DLL first, then runs devenv /setup so the IDE rebuilds its
-				// menus; both processes are started without waiting for them to finish.
-				Process.Start("\""+productpath+@"\VSIPRegPkg.exe"+"\"","\""+productpath+@"\GroveKit.dll"+"\"");
-				Process.Start("\""+vsPath+@"..\IDE\devenv.exe"+"\"","/setup");		
+				// Registers the package DLL and waits for it, then runs devenv /setup so the IDE
+				// rebuilds its menus; devenv is started without waiting for it to finish.
+				using(Process reg=Process.Start("\""+productpath+@"\VSIPRegPkg.exe"+"\"","\""+productpath+@"\GroveKit.dll"+"\""))
+					reg.WaitForExit();
+				Process.Start("\""+vsPath+@"..\IDE\devenv.exe"+"\"","/setup").Dispose();		
 			}
 		}
 

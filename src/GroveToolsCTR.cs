@@ -358,22 +358,25 @@ namespace Vsip.GroveKit {
 			// Clearing the list raises this event with no selection, so a null name skips the
 			// reload and leaves the column list and currentTableData as they were.
 			string tableName = tablelist.SelectedItem != null ? tablelist.SelectedItem.ToString() : null;
-			if(tableName!=null) {
-				currentTableData = dbtools.GetTableItems(tableName);
-				tableColumns.Items.Clear();
-				// The columns table is looked up by the table name plus "Columns", so a row set
-				// under any other name makes this lookup fail.
-				foreach (DataRow tbItem in currentTableData.Tables[tableName + "Columns"].Rows ) {	
+			try {
+				if(tableName!=null) {
+					currentTableData = dbtools.GetTableItems(tableName);
+					tableColumns.Items.Clear();
+					// The columns table is looked up by the table name plus "Columns", so a row set
+					// under any other name makes this lookup fail.
+					foreach (DataRow tbItem in currentTableData.Tables[tableName + "Columns"].Rows ) {	
 					
-					ListViewItem item = new ListViewItem(tbItem["Column_Name"].ToString());
-					item.SubItems.Add(tbItem["Data_Type"].ToString());
-					item.SubItems.Add(tbItem["Character_maximum_length"].ToString());
-					tableColumns.Items.Add(item);
+						ListViewItem item = new ListViewItem(tbItem["Column_Name"].ToString());
+						item.SubItems.Add(tbItem["Data_Type"].ToString());
+						item.SubItems.Add(tbItem["Character_maximum_length"].ToString());
+						tableColumns.Items.Add(item);
+					}
 				}
+			}finally {
+				// The database helper is disposed after every selection change, including when nothing
+				// is selected or the call fails.
+				dbtools.Dispose();
 			}
-			// The database helper is disposed after every selection change, including when nothing
-			// is selected.
-			dbtools.Dispose();
 		}
 		#endregion
         #region IVsWindowPane interface
@@ -415,7 +418,7 @@ namespace Vsip.GroveKit {
 			hwnd = this.Handle;
 
 			// Visual studio may give us the wrong default size, so make sure we set it correctly.
-			this.Size = new Size(cx - x, cy - y);
+			this.Size = new Size(cx, cy);
 		}
 		void IVsWindowPane.ClosePane(){
 		}

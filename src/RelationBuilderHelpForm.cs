@@ -85,11 +85,13 @@ namespace Vsip.GroveKit
 				{
 					TablePropertyForm	sp = new TablePropertyForm((TableDef)selectedObject, this);
 					sp.ShowDialog();
+					sp.Dispose();
 				}
 				else if (selectedObject is RelationDef)
 				{
 					RelationPropertyHelpForm	rp = new RelationPropertyHelpForm((RelationDef)selectedObject, this);
 					rp.ShowDialog();
+					rp.Dispose();
 				}
 			}
 		}
@@ -281,7 +283,9 @@ namespace Vsip.GroveKit
 				pm = new MenuItem("About.", new System.EventHandler(OnAbout));
 				cm.MenuItems.Add(pm);
 			}
-			// The most recent menu is kept in popMenu.
+			// The most recent menu is kept in popMenu; the one before it is disposed.
+			if (popMenu != null)
+				popMenu.Dispose();
 			popMenu = cm;
 			cm.Show(this,ptStart);
 		}
@@ -371,6 +375,7 @@ namespace Vsip.GroveKit
 								ts.AddRelation(rd);
 								RelationDetailHelpForm	sp = new RelationDetailHelpForm(rd, this);
 								sp.ShowDialog();
+								sp.Dispose();
 							}
 						}
 						else
@@ -384,6 +389,7 @@ namespace Vsip.GroveKit
 								{
 									RelationPropertyHelpForm	rp = new RelationPropertyHelpForm(rd, this);
 									rp.ShowDialog();
+									rp.Dispose();
 								}
 							}
 						}
@@ -403,6 +409,8 @@ namespace Vsip.GroveKit
 			{
 				if(components != null)
 					components.Dispose();
+				if(popMenu != null)
+					popMenu.Dispose();
 			}
 			base.Dispose( disposing );
 		}
@@ -564,9 +572,12 @@ namespace Vsip.GroveKit
 								tnames.Add(abbrs[0]);
 							}
 							string	rightname = "";
+							bool	joined = true;
 							// Each relation joins whichever of its two aliases is not yet listed
 							// in tnames. If the right alias is already there, the left one is
-							// joined instead, so relations can chain in either direction.
+							// joined instead, with LEFT and RIGHT swapped to keep the same outer
+							// side, so relations can chain in either direction. If both are
+							// there, its conditions are added to the last ON.
 							if (!tnames.Contains(abbrs[1]))
 							{
 								if (tns[1] != abbrs[1])
@@ -574,15 +585,18 @@ namespace Vsip.GroveKit
 								sb.Append(" " + seperate + rel.RelationType + rightname + " [" + abbrs[1] + "]");
 								tnames.Add(abbrs[1]);
 							}
-							else
+							else if (!tnames.Contains(abbrs[0]))
 							{
 								if (tns[0] != abbrs[0])
 									rightname = " [" + tns[0] + "]";
-								sb.Append(" " + seperate + rel.RelationType + rightname + " [" + abbrs[0] + "]");
+								string	joinType = rel.RelationType == "LEFT OUTER JOIN" ? "RIGHT OUTER JOIN" : rel.RelationType == "RIGHT OUTER JOIN" ? "LEFT OUTER JOIN" : rel.RelationType;
+								sb.Append(" " + seperate + joinType + rightname + " [" + abbrs[0] + "]");
 								tnames.Add(abbrs[0]);
 							}
+							else
+								joined = false;
 							if (rel.RelationDetails.Count >0)
-								sb.Append(" ON ");
+								sb.Append(joined ? " ON " : " AND ");
 							for (int k=0; k<rel.RelationDetails.Count; k++)
 							{
 								RelationDetail	rd = (RelationDetail)rel.RelationDetails[k];

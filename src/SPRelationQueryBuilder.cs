@@ -252,6 +252,7 @@ namespace Vsip.GroveKit
 
                 IDataBase data = DataBase.Instance();
                 argList = data.GetSPParameters(procName);
+                data.Dispose();
 
                 CodePreview want = new CodePreview(new SPQueryCodeBuilder(argList,nameSpace,procName ), applicationObject);
 

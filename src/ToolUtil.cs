@@ -157,7 +157,14 @@ namespace Vsip.GroveKit
 			{
 				SelectedItem si = applicationObject.SelectedItems.Item(1) ;
 				if(si.Project==null && si.ProjectItem!=null)
-					myNS = si.ProjectItem.ContainingProject.Name + "." + si.ProjectItem.Name ;
+				{
+					// The project's name and the folders from the project file to the item, e.g.
+					// C:\Src\MyApp\Data\Sub\X.cs in MyApp gives "MyApp.Data.Sub".
+					string projectFile = si.ProjectItem.ContainingProject.FullName ;
+					string itemFileName = si.ProjectItem.get_FileNames(1) ;
+					itemFileName = itemFileName.Substring(projectFile.LastIndexOf(@"\"), itemFileName.LastIndexOf(@"\")-projectFile.LastIndexOf(@"\")) ;
+					myNS = si.ProjectItem.ContainingProject.Name + itemFileName.Replace(@"\",".") ;
+				}
 				else if(si.Project!=null && si.ProjectItem==null)
 					myNS = si.Project.Name ;
 			}

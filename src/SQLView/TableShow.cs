@@ -16,7 +16,7 @@ namespace Vsip.GroveKit.SQLView
 		private ArrayList _relationDefs;
 		private System.Windows.Forms.ContainerControl parentForm;
 
-		public TableShow(ArrayList tableDefs)
+		public TableShow(ArrayList tableDefs):this()
 		{
 			_tableDefs=tableDefs;
 		}
@@ -216,6 +216,7 @@ namespace Vsip.GroveKit.SQLView
 			asmpath = asmpath.TrimEnd(lastFolderName.ToCharArray());
 			System.Drawing.Bitmap bp = new System.Drawing.Bitmap(asmpath + @"table.bmp");
 			g.DrawImageUnscaled(bp,td.Position.X+4,td.Position.Y+3);
+			bp.Dispose();
 
 
 			StringFormat sf = new StringFormat();
@@ -382,9 +383,9 @@ namespace Vsip.GroveKit.SQLView
 			{
 				rd = (RelationDef)this.RelationDefs[i];
 				// Matches on the name's start for the source table and its end for the target.
-				if(rd.Name.StartsWith(name))
+				if(rd.Name.StartsWith(name+":"))
 					rd.StartPosition=pt;
-				else if(rd.Name.EndsWith(name))
+				else if(rd.Name.EndsWith(":"+name))
 					rd.EndPosition=pt;
 			}
 

@@ -98,6 +98,24 @@ namespace GroveKit.Tests
 			Assert.Equal(4, rows.Rows.Count);
 		}
 
+		// Customers_1 related to Orders, whose alias is already joined, then to Customers: a triangle.
+		[Fact]
+		public void LaterRelationJoinsOnlyItsNewTableKeepingTheOuterSide()
+		{
+			var d = Related();
+			d.AddTableDef("Customers");
+			Drag(d, 15, 15, 15, 215);
+			Relate(d, 15, 240, 215, 40);
+			Relate(d, 15, 240, 5, 40);
+			((RelationDef)d.RelationDefs[1]).RelationType = "LEFT OUTER JOIN";
+			d.SetParentFormSQLText();
+			Assert.Equal("SELECT * " + NL + "FROM [Orders] " + NL + "INNER JOIN [Customers] ON [Orders].[CustomerId] = [Customers].[CustomerId] " + NL +
+				"RIGHT OUTER JOIN [Customers] [Customers_1] ON [Customers_1].[CustomerId] = [Orders].[CustomerId] AND [Customers_1].[CustomerId] = [Customers].[CustomerId]",
+				Find(w, "sqlText").Text);
+			((Button)Find(w, "runButton")).PerformClick();
+			Assert.Equal(4, ((System.Data.DataTable)((DataGrid)Find(w, "resultGrid")).DataSource).Rows.Count);
+		}
+
 		[Fact]
 		public void TableAddedTwiceGetsNumberedAlias()
 		{
@@ -151,6 +169,10 @@ namespace GroveKit.Tests
 			var uml = new UMLShow();
 			uml.Actors.Add(new Actor { Position = new Point(10, 10) });
 			uml.Draw(Graphics.FromImage(bmp), Point.Empty);
+			Assert.Equal(Color.Black.ToArgb(), bmp.GetPixel(16, 28).ToArgb());
+			bmp = new Bitmap(40, 60);
+			uml.Actors[0] = new Actor { Position = new Point(0, 10) };
+			uml.Draw(Graphics.FromImage(bmp), new Point(10, 0));
 			Assert.Equal(Color.Black.ToArgb(), bmp.GetPixel(16, 28).ToArgb());
 		}
 	}

@@ -73,6 +73,17 @@ public class ToolWindowTests
 	}
 
 	[Fact]
+	public void NamespaceOfANestedFolderKeepsEachFolder()
+	{
+		string project = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "gk" + System.Guid.NewGuid().ToString("N"), "P");
+		System.IO.Directory.CreateDirectory(project + "/Data/Sub");
+		System.IO.File.WriteAllText(project + "/P.csproj", "");
+		EnvDTE._DTE dte = new VsIde.Dte(project + "/Data/Sub", typeof(Sample.Customer)).Object;
+		Assert.Equal("P.Data.Sub", ToolUtil.GetCurrentNameSpace(dte));
+		Assert.Equal("P.Data.Sub", ToolUtil.GetCurrentNameSpace2(dte));
+	}
+
+	[Fact]
 	public void EntityClassManagerShowsTheSelectedTablesClass()
 	{
 		using(EntityClassManager manager = new EntityClassManager())
