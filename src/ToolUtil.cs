@@ -160,9 +160,9 @@ namespace Vsip.GroveKit
 				{
 					// The project's name and the folders from the project file to the item, e.g.
 					// C:\Src\MyApp\Data\Sub\X.cs in MyApp gives "MyApp.Data.Sub".
-					string projectFile = si.ProjectItem.ContainingProject.FullName ;
+					int projectDirEnd = si.ProjectItem.ContainingProject.FullName.LastIndexOf(@"\") ;
 					string itemFileName = si.ProjectItem.get_FileNames(1) ;
-					itemFileName = itemFileName.Substring(projectFile.LastIndexOf(@"\"), itemFileName.LastIndexOf(@"\")-projectFile.LastIndexOf(@"\")) ;
+					itemFileName = itemFileName.Substring(projectDirEnd, itemFileName.LastIndexOf(@"\")-projectDirEnd) ;
 					myNS = si.ProjectItem.ContainingProject.Name + itemFileName.Replace(@"\",".") ;
 				}
 				else if(si.Project!=null && si.ProjectItem==null)
