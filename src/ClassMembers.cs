@@ -76,11 +76,11 @@ namespace Vsip.GroveKit
 			this.richTextBox1.Text = "";
 			// Keeps at least 10 pixels for the details panel below the splitter.
 			this.splitter1.MinExtra = 10;
-			this.Resize+=new EventHandler(RelationReview_Resize);
+			this.Resize+=new EventHandler(ClassMembers_Resize);
 			this.splitter1.SplitterMoved+=new SplitterEventHandler(splitter1_SplitterMoved);
 		}
 		#region 用户端事件
-		private void RelationReview_Resize(object sender, System.EventArgs e)
+		private void ClassMembers_Resize(object sender, System.EventArgs e)
 		{
 			// Each column gets half the control width less 10. For example, a width of 272 gives
 			// two columns of 126.

@@ -512,7 +512,7 @@ namespace Vsip.GroveKit
 				DataTable foreignKeys=conn.GetOleDbSchemaTable(OleDbSchemaGuid.Foreign_Keys,null);
 				// Foreign keys are matched on the referencing table, so keys defined on other
 				// tables that point at this one are not included.
-				DataRow[] rows1  =foreignKeys.Select("FK_TABLE_NAME='"+ QuoteValue(tableName) + "'");
+				DataRow[] foreignKeyRows  =foreignKeys.Select("FK_TABLE_NAME='"+ QuoteValue(tableName) + "'");
 
 				//column names
 				results.Columns.Add("TABLE_NAME");
@@ -526,7 +526,7 @@ namespace Vsip.GroveKit
 					results.Rows.Add(items);
 				}
 				//add foreign key columns to the result table
-				foreach(DataRow row in rows1)
+				foreach(DataRow row in foreignKeyRows)
 				{
 					object[] items=new object[3]{row["FK_TABLE_NAME"],row["FK_COLUMN_NAME"],row["FK_NAME"]};
 					results.Rows.Add(items);

@@ -57,7 +57,7 @@ namespace Vsip.GroveKit
             builder.Append("\t[DataTable(\"" + this.className + "\")]" + newLine);
             builder.Append("\tpublic class " + this.className + newLine);
             builder.Append("\t{" + newLine);
-            StringBuilder builder2 = new StringBuilder();
+            StringBuilder propertyBuilder = new StringBuilder();
             // Fields and properties are built in two buffers in one pass so all backing fields
             // precede all properties, both in column order.
             foreach (DataRow row in this.entity.Tables[this.className + "Columns"].Rows)
@@ -71,10 +71,10 @@ namespace Vsip.GroveKit
                 // Backing fields are the column name with a leading underscore; the generated
                 // properties read and write these exact names.
                 builder.Append("\t\t" + columnDataType + " _" + row["Column_Name"].ToString() + ";" + newLine);
-                this.GenAttrDef(isPK, isFK, row["Column_Name"].ToString(), builder2, newLine, columnDataType);
+                this.GenAttrDef(isPK, isFK, row["Column_Name"].ToString(), propertyBuilder, newLine, columnDataType);
             }
             builder.Append(newLine);
-            builder.Append(builder2.ToString());
+            builder.Append(propertyBuilder.ToString());
             builder.Append("\t}");
             // Closes the namespace brace opened after the namespace line.
             return (builder.Append(Environment.NewLine + "}"));

@@ -15,7 +15,7 @@ namespace Vsip.GroveKit
 	public class GroveKit : Package  , IVsInstalledProduct
 	{
 		private IVsWindowFrame  windowFrame=null;
-		private IVsWindowFrame  windowFrame2=null;
+		private IVsWindowFrame  memberViewFrame=null;
 
         [DllImport("user32.dll")]
         static extern int MessageBox(int hWnd, string msg, string title, int type);
@@ -28,13 +28,13 @@ namespace Vsip.GroveKit
 		private void ShowClassMemberView()
 		{
 			// The frame is created once and reused; later calls only show it again.
-			if(windowFrame2==null)
+			if(memberViewFrame==null)
 			{
 				CreateTool(ref GuidList.guidMemberViewWindowPersistance);
-				if(null==windowFrame2)
+				if(null==memberViewFrame)
 					throw new Exception("Failed to create tool");
 			}
-			windowFrame2.Show();
+			memberViewFrame.Show();
 		}
 		#endregion
 		#region GroveToolsCTR
@@ -104,16 +104,16 @@ namespace Vsip.GroveKit
 					null,	
 					"Grove Class Members",
 					out hr,
-					out windowFrame2);
-				wind.Frame=windowFrame2;
+					out memberViewFrame);
+				wind.Frame=memberViewFrame;
 				EnvDTE._DTE applicationObject=(EnvDTE._DTE)GetService(typeof(EnvDTE._DTE));
 				// Members are filled only if the first selected item is a CodeClass; otherwise the
 				// view opens empty. SelectionContainer.Item is one-based.
 				if(applicationObject.SelectedItems.Count>0&&
 					((object)applicationObject.SelectedItems.SelectionContainer.Item(1) is EnvDTE.CodeClass))
 				{
-					EnvDTE.CodeClass slectCls=(EnvDTE.CodeClass)((EnvDTE._DTE)applicationObject.DTE).SelectedItems.SelectionContainer.Item(1);
-					wind.FillMembers(slectCls);
+					EnvDTE.CodeClass selectedClass=(EnvDTE.CodeClass)((EnvDTE._DTE)applicationObject.DTE).SelectedItems.SelectionContainer.Item(1);
+					wind.FillMembers(selectedClass);
 				}
 			}
 			else 

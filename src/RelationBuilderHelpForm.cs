@@ -83,9 +83,9 @@ namespace Vsip.GroveKit
 			{
 				if (selectedObject is TableDef)
 				{
-					TablePropertyForm	sp = new TablePropertyForm((TableDef)selectedObject, this);
-					sp.ShowDialog();
-					sp.Dispose();
+					TablePropertyForm	tp = new TablePropertyForm((TableDef)selectedObject, this);
+					tp.ShowDialog();
+					tp.Dispose();
 				}
 				else if (selectedObject is RelationDef)
 				{
@@ -203,7 +203,7 @@ namespace Vsip.GroveKit
 		{
 			if (selectedObject != null && selectedObject is TableDef)
 			{
-				((TableDef)selectedObject).SeletAllFields();
+				((TableDef)selectedObject).SelectAllFields();
 				this.Refresh();
 				SetParentFormSQLText();
 			}
@@ -373,9 +373,9 @@ namespace Vsip.GroveKit
 								RelationDef rd = new RelationDef(tn);
 								rd.RealTablesName = td.Name + ":" + dropObject.Name;
 								ts.AddRelation(rd);
-								RelationDetailHelpForm	sp = new RelationDetailHelpForm(rd, this);
-								sp.ShowDialog();
-								sp.Dispose();
+								RelationDetailHelpForm	dp = new RelationDetailHelpForm(rd, this);
+								dp.ShowDialog();
+								dp.Dispose();
 							}
 						}
 						else
@@ -525,11 +525,11 @@ namespace Vsip.GroveKit
 		private string ParseSQL()
 		{
 			StringBuilder	sb = new StringBuilder();
-			string			seperate = Environment.NewLine;
+			string			newLine = Environment.NewLine;
 			
 			if (ts.TableDefs.Count >0 )
 			{
-				sb.Append("SELECT * " + seperate);
+				sb.Append("SELECT * " + newLine);
 				sb.Append("FROM ");
 				// With no relations, every table after the first is joined with CROSS JOIN.
 				// Because AddTableDef inserts at index 0, the newest table is the one in FROM.
@@ -542,7 +542,7 @@ namespace Vsip.GroveKit
 					for (int i=1; i<ts.TableDefs.Count; i++)
 					{
 						td = (TableDef)ts.TableDefs[i];
-						sb.Append(" " + seperate + "CROSS JOIN [" + td.Name + "]");
+						sb.Append(" " + newLine + "CROSS JOIN [" + td.Name + "]");
 						if (td.Alias != td.Name)
 							sb.Append(" [" + td.Alias + "]");
 					}
@@ -582,7 +582,7 @@ namespace Vsip.GroveKit
 							{
 								if (tns[1] != abbrs[1])
 									rightname =" [" + tns[1] + "]";
-								sb.Append(" " + seperate + rel.RelationType + rightname + " [" + abbrs[1] + "]");
+								sb.Append(" " + newLine + rel.RelationType + rightname + " [" + abbrs[1] + "]");
 								tnames.Add(abbrs[1]);
 							}
 							else if (!tnames.Contains(abbrs[0]))
@@ -590,7 +590,7 @@ namespace Vsip.GroveKit
 								if (tns[0] != abbrs[0])
 									rightname = " [" + tns[0] + "]";
 								string	joinType = rel.RelationType == "LEFT OUTER JOIN" ? "RIGHT OUTER JOIN" : rel.RelationType == "RIGHT OUTER JOIN" ? "LEFT OUTER JOIN" : rel.RelationType;
-								sb.Append(" " + seperate + joinType + rightname + " [" + abbrs[0] + "]");
+								sb.Append(" " + newLine + joinType + rightname + " [" + abbrs[0] + "]");
 								tnames.Add(abbrs[0]);
 							}
 							else
@@ -628,11 +628,11 @@ namespace Vsip.GroveKit
 			// Selected columns replace the "*" placeholder, with the trailing comma dropped first.
 			// For example "[o].[Id],[o].[Date]," becomes "[o].[Id],[o].[Date]". With no selected
 			// columns the query stays SELECT *.
-			string tablenm = fieldsName.ToString();
-			if (tablenm != "" && tablenm.Length > 0)
+			string selectedFields = fieldsName.ToString();
+			if (selectedFields != "" && selectedFields.Length > 0)
 			{
-				tablenm = tablenm.Remove(tablenm.Length - 1, 1);
-				sb.Replace("*", tablenm);
+				selectedFields = selectedFields.Remove(selectedFields.Length - 1, 1);
+				sb.Replace("*", selectedFields);
 			}
 			return sb.ToString();
 		}

@@ -34,7 +34,7 @@ namespace Vsip.GroveKit.SQLView
 				Fields.Add(row["Column_Name"].ToString());
 		}
 
-		public void SeletAllFields()
+		public void SelectAllFields()
 		{
 			SelectedFields.Clear();
 			SelectedFields.AddRange(Fields);

@@ -66,7 +66,7 @@ namespace Vsip.GroveKit.SQLView
 		/// Draws one line per relation between the centres of its two tables, then a marker at the
 		/// midpoint showing join type and the number of join conditions.
 		/// </summary>
-		public void DrawRelationLin(System.Drawing.Graphics g,Point ptOffset)
+		public void DrawRelationLines(System.Drawing.Graphics g,Point ptOffset)
 		{
 
 			if(this.TableDefs==null || this.TableDefs.Count<=0 || this.RelationDefs==null)return;
@@ -171,7 +171,7 @@ namespace Vsip.GroveKit.SQLView
 		/// </summary>
 		public void Draw(System.Drawing.Graphics g,Point ptOffset)
 		{
-			this.DrawRelationLin(g,ptOffset);
+			this.DrawRelationLines(g,ptOffset);
 			for(int i=this.TableDefs.Count-1;i>=0;i--)
 				this.DrawTableDef(g,(TableDef)this.TableDefs[i]);
 		}

@@ -146,7 +146,7 @@ namespace GroveKit.Tests
 		public void RelationEntityClassAndXmlComeFromDiagram()
 		{
 			var d = Related();
-			((TableDef)d.TableDefs[1]).SeletAllFields();
+			((TableDef)d.TableDefs[1]).SelectAllFields();
 
 			string cs = new RelationEntityQueryCodeBuilder("OrderQuery", "Sample", d.RelationDefs, d.TableDefs).Generate();
 			Assert.Contains("[RelationTable(\"OrdersRelationQuery\",BeginWithTable=\"Orders\")]", cs);
