@@ -372,8 +372,7 @@ namespace Vsip.GroveKit
 			// Each click opens a new, separate manager window.
 			case 3:
 				// 运行EntityClass管理器
-				EntityClassManager ecm = new EntityClassManager();
-				ecm.Show();
+				new EntityClassManager().Show();
 				break;
 			}
 		}

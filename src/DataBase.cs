@@ -96,8 +96,7 @@ namespace Vsip.GroveKit
 			{
 				// The connection stays open for the caller; closing the reader closes it.
 				conn.Open();
-				SqlDataReader dr = cmd.ExecuteReader(CommandBehavior.CloseConnection); 
-				return dr;
+				return cmd.ExecuteReader(CommandBehavior.CloseConnection);
 			}
 		}
 
@@ -233,8 +232,7 @@ namespace Vsip.GroveKit
 			using (OleDbCommand cmd = new OleDbCommand(commandText, conn)) 
 			{
 				conn.Open();
-				OleDbDataReader dr = cmd.ExecuteReader(CommandBehavior.CloseConnection); 
-				return dr;
+				return cmd.ExecuteReader(CommandBehavior.CloseConnection);
 			}
 		}
 
@@ -264,7 +262,7 @@ namespace Vsip.GroveKit
 			{
 				conn.Open();
 				DataTable userTable=conn.GetOleDbSchemaTable(OleDbSchemaGuid.Tables,null);
-				DataTable table =userTable.Clone() as DataTable;
+				DataTable table =userTable.Clone();
 				table.TableName = "UserTables";
 				EntityData ds=new EntityData() ;
 				// Keeps tables and views only; the clone keeps the schema so the copied rows fit.
@@ -284,7 +282,7 @@ namespace Vsip.GroveKit
 				conn.Open();
 				DataTable columns=conn.GetOleDbSchemaTable(OleDbSchemaGuid.Columns,null);
                 EntityData ds = new EntityData();
-				DataTable table=columns.Clone() as DataTable;
+				DataTable table=columns.Clone();
 				table.TableName = tableName+"Columns";
 				// Rows are sorted by ORDINAL_POSITION so columns come back in table order; the
 				// name is quoted because Select uses an expression with string literals.
@@ -609,8 +607,7 @@ namespace Vsip.GroveKit
 			using ( SqlCommand cmd = new SqlCommand(commandText, conn)) 
 			{
 				conn.Open();
-				SqlDataReader dr = cmd.ExecuteReader(CommandBehavior.CloseConnection); 
-				return dr;
+				return cmd.ExecuteReader(CommandBehavior.CloseConnection);
 			}
 		}
 

@@ -110,9 +110,9 @@ namespace Vsip.GroveKit
 				// Members are filled only if the first selected item is a CodeClass; otherwise the
 				// view opens empty. SelectionContainer.Item is one-based.
 				if(applicationObject.SelectedItems.Count>0&&
-					((object)applicationObject.SelectedItems.SelectionContainer.Item(1) is EnvDTE.CodeClass))
+					(applicationObject.SelectedItems.SelectionContainer.Item(1) is EnvDTE.CodeClass))
 				{
-					EnvDTE.CodeClass selectedClass=(EnvDTE.CodeClass)((EnvDTE._DTE)applicationObject.DTE).SelectedItems.SelectionContainer.Item(1);
+					EnvDTE.CodeClass selectedClass=(EnvDTE.CodeClass)applicationObject.DTE.SelectedItems.SelectionContainer.Item(1);
 					wind.FillMembers(selectedClass);
 				}
 			}

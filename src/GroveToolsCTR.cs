@@ -262,7 +262,7 @@ namespace Vsip.GroveKit {
 		/// object or the ApplicationObject setter does.
 		/// </summary>
 		private void changeStatusBarText(String message) {
-			((EnvDTE._DTE)applicationObject.DTE).StatusBar.Text = message;
+			applicationObject.DTE.StatusBar.Text = message;
 		}
 
 		/// <summary>
@@ -323,7 +323,7 @@ namespace Vsip.GroveKit {
 							// selected one; it is null only when no selection has loaded since the
 							// control was created.
 							if(currentTableData != null)
-								new CodePreview(new EntityCodeBuilder(currentTableData, nameSpace ,tableName),((EnvDTE._DTE)applicationObject)).Show();
+								new CodePreview(new EntityCodeBuilder(currentTableData, nameSpace ,tableName),applicationObject).Show();
 							else
 								MessageBox.Show("No table selected", "Grove Tools Error");
 						}
@@ -334,7 +334,7 @@ namespace Vsip.GroveKit {
 						string tableName = tablelist.SelectedItem.ToString();
 						if(tableName!=null) {
 							if(currentTableData != null) {
-								new CodePreview(new XmlDefCodeBuilder(currentTableData, tableName),((EnvDTE._DTE)applicationObject)).Show();
+								new CodePreview(new XmlDefCodeBuilder(currentTableData, tableName),applicationObject).Show();
 							}else {
 								MessageBox.Show("No table selected", "Grove Tools Error");
 							}
@@ -342,7 +342,7 @@ namespace Vsip.GroveKit {
 					}	
 					break;
 				case 4: // Build Relation Query
-					new EntityRelationQueryBuilder(((EnvDTE._DTE)applicationObject)).Show();
+					new EntityRelationQueryBuilder(applicationObject).Show();
 					break;
 				case 5: // Help 
 					ToolUtil.ShowHelpFile();

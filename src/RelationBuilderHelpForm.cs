@@ -7,7 +7,7 @@ using System.Text;
 using Vsip.GroveKit.SQLView;
 namespace Vsip.GroveKit 
 {
-	public partial class RelationBuilderHelpForm : System.Windows.Forms.Form
+	public class RelationBuilderHelpForm : System.Windows.Forms.Form
 	{
 		private System.ComponentModel.Container components = null;
 		private EntityRelationQueryBuilder	parentForm;

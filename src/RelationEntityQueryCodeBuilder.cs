@@ -37,8 +37,7 @@ namespace Vsip.GroveKit
 	    }
 	    public string Generate()
 	    {
-	      StringBuilder sb = GetStringBuilder();
-	      return sb.ToString();
+	      return GetStringBuilder().ToString();
 	    }
     public StringBuilder GetStringBuilder()
     {
@@ -118,7 +117,7 @@ namespace Vsip.GroveKit
 	      if(alAlias.Contains(td.Alias))
 	      {
 					IDataBase dbHelper = DataBase.Instance();
-					for(var j=0;j<td.SelectedFields.Count;j++)
+					for(int j=0;j<td.SelectedFields.Count;j++)
 					{
 						string fieldName = td.SelectedFields[j].ToString();
 						// The column type is looked up by real table name, while the DataField

@@ -32,8 +32,7 @@ namespace Vsip.GroveKit
 	  }
 	  public string Generate()
 	  {
-	    StringBuilder sb = GetStringBuilder();
-	    return sb.ToString();
+	    return GetStringBuilder().ToString();
 	  }
     public StringBuilder GetStringBuilder()
     {

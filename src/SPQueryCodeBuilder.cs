@@ -43,9 +43,7 @@ namespace Vsip.GroveKit
 		/// </summary>
 		public string Generate()
 		{
-			StringBuilder sb = GetStringBuilder();
-
-			return sb.ToString();
+			return GetStringBuilder().ToString();
 		}
 		/// <summary>
 		/// Emits a property backed by a field named "_" plus the column. That field must be written
@@ -77,7 +75,7 @@ namespace Vsip.GroveKit
 			// before all properties.
 			StringBuilder propsb = new StringBuilder();
       
-			for(var i=0;i<parameters.Count;i++)
+			for(int i=0;i<parameters.Count;i++)
 			{
 				SqlParameter sp = ((SqlParameter)parameters[i]);
 				// Char and text types map to string, Int and TinyInt to int, DateTime and

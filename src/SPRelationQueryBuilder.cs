@@ -254,9 +254,7 @@ namespace Vsip.GroveKit
                 argList = data.GetSPParameters(procName);
                 data.Dispose();
 
-                CodePreview want = new CodePreview(new SPQueryCodeBuilder(argList,nameSpace,procName ), applicationObject);
-
-                want.Show();
+                new CodePreview(new SPQueryCodeBuilder(argList,nameSpace,procName ), applicationObject).Show();
             }
         }
 

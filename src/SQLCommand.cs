@@ -85,7 +85,7 @@ namespace Vsip.GroveKit
 		}
 		public ArrayList GetSPParameters(string spName)
 		{
-			return (ArrayList) db.DeriveParameters(spName);
+			return db.DeriveParameters(spName);
 		}
 		public EntityData GetPFKs(string tableName)
 		{

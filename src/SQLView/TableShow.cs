@@ -207,8 +207,7 @@ namespace Vsip.GroveKit.SQLView
 			g.DrawRectangle(pnt,td.Position.X,td.Position.Y+td.headSize.Height,td.Width,td.Height);
 
 			System.Reflection.Assembly asm = System.Reflection.Assembly.GetExecutingAssembly();
-			string asmName = asm.Location;
-			string asmpath = asmName;
+			string asmpath = asm.Location;
 			// The bitmap path is the assembly's folder: the file name is cut off to leave the
 			// trailing backslash.
 			string[] ArrayPath = asmpath.Split("\\".ToCharArray());
