@@ -9,7 +9,7 @@ using Xunit;
 
 namespace GroveKit.Tests
 {
-	// "Build Relationship Query" (issue 5): the diagram inside EntityRelationQueryBuilder, driven with
+	// "Build Relationship Query": the diagram inside EntityRelationQueryBuilder, driven with
 	// its own mouse handlers and dialogs, against the sample database.
 	public class RelationDesignerTests : IDisposable
 	{
